@@ -439,3 +439,13 @@ internal struct AsdkHlrCollector
 {
     private long @Reg;
 }
+
+/// <summary>
+/// Handled by pointer only, as AcMgHlrData holds it; only the leading 8-byte field is declared.
+/// </summary>
+[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+[System.Runtime.CompilerServices.NativeCppClass]
+internal struct AsdkHlrData
+{
+    private long @Reg;
+}
