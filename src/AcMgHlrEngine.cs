@@ -2,13 +2,13 @@ namespace Autodesk.AutoCAD.HLR
 {
     public partial class AcMgHlrEngine
     {
-        private void DestroyImp()
+        private unsafe void DestroyImp()
         {
-            // Same form as AcMgHlrCollector.DestroyImp: m_imp is an IntPtr, so the cast yields null.
-            System.IDisposable mysackManaged = (object)m_imp as System.IDisposable;
-            if (mysackManaged != null)
+            AsdkHlrEngine* imp = GetImpObj();
+            if (imp != null)
             {
-                mysackManaged.Dispose();
+                Module1.DestroyHlrEngine(imp);
+                m_imp = System.IntPtr.Zero;
             }
             System.GC.KeepAlive(this);
         }

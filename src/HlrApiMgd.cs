@@ -81,14 +81,13 @@ namespace Autodesk.AutoCAD.HLR
             m_imp = (System.IntPtr)(void*)retvalue;
             System.GC.KeepAlive(this);
         }
-        private void DestroyImp()
+        private unsafe void DestroyImp()
         {
-            // m_imp is an IntPtr, which does not implement IDisposable, so this cast yields null
-            // and Dispose is not called here.
-            System.IDisposable mysackManaged = (object)m_imp as System.IDisposable;
-            if (mysackManaged != null)
+            AsdkHlrCollector* imp = GetImpObj();
+            if (imp != null)
             {
-                mysackManaged.Dispose();
+                Module1.DestroyHlrCollector(imp);
+                m_imp = System.IntPtr.Zero;
             }
             System.GC.KeepAlive(this);
         }

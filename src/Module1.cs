@@ -27,6 +27,11 @@ internal static unsafe class Module1
         HostStandIn.NativeHlrEngine.ConstructCollector((System.IntPtr)memory);
         return memory;
     }
+    internal static void DestroyHlrCollector(AsdkHlrCollector* collector)
+    {
+        HostStandIn.NativeHlrEngine.DestroyCollector((System.IntPtr)collector);
+        delete((void*)collector, 88ul);
+    }
     internal static void HlrCollectorAddEntity(AsdkHlrCollector* collector, AcDbEntity* entity)
     {
         HostStandIn.NativeHlrEngine.CollectorAddEntity((System.IntPtr)collector, (System.IntPtr)entity);
@@ -47,6 +52,11 @@ internal static unsafe class Module1
     internal static AsdkHlrEngine* ConstructHlrEngine(AsdkHlrEngine* memory, int ctrl)
     {
         return ConstructHlrEngine(memory, null, ctrl);
+    }
+    internal static void DestroyHlrEngine(AsdkHlrEngine* engine)
+    {
+        HostStandIn.NativeHlrEngine.DestroyEngine((System.IntPtr)engine);
+        delete((void*)engine, 56ul);
     }
     internal static void HlrEngineCleanHlrCache(AcDbEntity* entity, AcDbViewport* viewport)
     {

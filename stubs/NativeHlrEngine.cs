@@ -40,6 +40,11 @@ namespace HostStandIn
             lock (s_lock) { s_collectors[collector] = new Collector(); }
         }
 
+        public static void DestroyCollector(IntPtr collector)
+        {
+            lock (s_lock) { s_collectors.Remove(collector); }
+        }
+
         public static void CollectorAddEntity(IntPtr collector, IntPtr entity)
         {
             lock (s_lock) { s_collectors[collector].Entities.Add(entity); }
@@ -58,6 +63,11 @@ namespace HostStandIn
         public static void ConstructEngine(IntPtr engine, IntPtr viewport, int ctrl)
         {
             lock (s_lock) { s_engines[engine] = (viewport, ctrl); }
+        }
+
+        public static void DestroyEngine(IntPtr engine)
+        {
+            lock (s_lock) { s_engines.Remove(engine); }
         }
 
         /// <summary>Cleans the cache for one entity in one viewport.</summary>

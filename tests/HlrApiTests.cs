@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.HLR;
@@ -18,6 +19,10 @@ public class HlrApiTests
         using var collector = new AcMgHlrCollector(collection, true);
         Assert.Equal(new[] { first.UnmanagedObject, second.UnmanagedObject }, NativeHlrEngine.CollectorEntities(collector.UnmanagedObject));
         Assert.True(NativeHlrEngine.CollectorDeletesInDestructor(collector.UnmanagedObject));
+        IntPtr native = collector.UnmanagedObject;
+        collector.Dispose();
+        Assert.Equal(IntPtr.Zero, collector.UnmanagedObject);
+        Assert.Throws<KeyNotFoundException>(() => NativeHlrEngine.CollectorEntities(native));
     }
 
     [Fact]
@@ -43,6 +48,10 @@ public class HlrApiTests
         Assert.Equal(33, NativeHlrEngine.EngineCtrl(forViewport.UnmanagedObject));
         Assert.Equal(IntPtr.Zero, NativeHlrEngine.EngineViewport(alone.UnmanagedObject));
         Assert.Equal(1, NativeHlrEngine.EngineCtrl(alone.UnmanagedObject));
+        IntPtr native = alone.UnmanagedObject;
+        alone.Dispose();
+        Assert.Equal(IntPtr.Zero, alone.UnmanagedObject);
+        Assert.Throws<KeyNotFoundException>(() => NativeHlrEngine.EngineCtrl(native));
     }
 
     [Fact]
