@@ -259,7 +259,7 @@ namespace Autodesk.AutoCAD.HLR
         Undefined = 4,
     }
 }
-namespace b
+namespace CrtImplementationDetails
 {
     [System.Serializable]
     internal class ModuleLoadException : System.Exception
@@ -274,7 +274,7 @@ namespace b
         public const string Nested = "A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n";
     }
 }
-namespace b
+namespace CrtImplementationDetails
 {
     [System.Serializable]
     internal class ModuleLoadExceptionHandlerException : ModuleLoadException
@@ -310,7 +310,7 @@ namespace b
         }
     }
 }
-namespace b
+namespace CrtImplementationDetails
 {
     internal class ModuleUninitializer : System.Collections.Stack
     {

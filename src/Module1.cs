@@ -7,7 +7,7 @@ internal static unsafe class Module1
     static Module1()
     {
         // The module leaves nothing in the native HLR cache when the process exits.
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(delegate (object source, System.EventArgs arguments) { HlrEngineCleanHlrCache(); });
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(delegate (object source, System.EventArgs arguments) { HlrEngineCleanHlrCache(); });
     }
     internal static void* @new(ulong size)
     {

@@ -78,7 +78,7 @@ public class HlrApiTests
     public void ModuleUnloadRunsHandlersLastRegisteredFirstAndCleansTheWholeCache()
     {
         new AcMgHlrEngine((int)HlrControl.Project).Dispose();
-        Type type = typeof(AcMgHlrEngine).Assembly.GetType("b.ModuleUninitializer");
+        Type type = typeof(AcMgHlrEngine).Assembly.GetType("CrtImplementationDetails.ModuleUninitializer");
         object uninitializer = type.GetField("_ModuleUninitializer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         int cleansWhenLastRegisteredRan = -1;
         EventHandler lastRegistered = (source, arguments) => cleansWhenLastRegisteredRan = NativeHlrEngine.CacheCleans.Count;
