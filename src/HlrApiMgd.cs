@@ -110,11 +110,11 @@ namespace Autodesk.AutoCAD.HLR
             Module1.HlrCollectorClear(GetImpObj());
             System.GC.KeepAlive(this);
         }
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Native cleanup runs only for an explicit Dispose; no finalizer is shown, so an
             // undisposed wrapper gets no native cleanup from this class.
-            if (A_0)
+            if (disposing)
             {
                 DestroyImp();
             }
@@ -204,9 +204,9 @@ namespace Autodesk.AutoCAD.HLR
             // viewport.
             Module1.HlrEngineCleanHlrCache();
         }
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 DestroyImp();
             }
@@ -363,22 +363,22 @@ namespace CrtImplementationDetails
                 // The lock is held while handlers run, so AddHandler on another thread waits until
                 // all handlers have finished.
                 System.Threading.Monitor.Enter(_lock, ref lockTaken);
-                System.Collections.IEnumerator enumerator1 = this.GetEnumerator();
+                System.Collections.IEnumerator enumerator = this.GetEnumerator();
                 try
                 {
                     // An exception from a handler stops the loop; later handlers on the stack do
                     // not run, but the lock is still released in the finally block.
-                    while (enumerator1.MoveNext())
+                    while (enumerator.MoveNext())
                     {
-                        ((System.EventHandler)enumerator1.Current).Invoke(source, arguments);
+                        ((System.EventHandler)enumerator.Current).Invoke(source, arguments);
                     }
                 }
                 finally
                 {
-                    System.IDisposable disposable1 = enumerator1 as System.IDisposable;
-                    if (disposable1 != null)
+                    System.IDisposable disposable = enumerator as System.IDisposable;
+                    if (disposable != null)
                     {
-                        disposable1.Dispose();
+                        disposable.Dispose();
                     }
                 }
             }
