@@ -38,7 +38,7 @@ public class AcMgHlrData : IDisposable
     {
         GC.KeepAlive(this);
         // There is no zero check, so an unset handle yields a null pointer.
-        return (AsdkHlrData*)((IntPtr)this.m_imp).ToPointer();
+        return (AsdkHlrData*)this.m_imp.ToPointer();
     }
     #endregion
 

@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.HLR
         /// KeepAlive on both sides of the pointer read keeps the wrapper from being collected while
         /// the raw pointer is still in use by the caller's native call.
         /// </summary>
-        internal unsafe AsdkHlrCollector* GetImpObj() { System.GC.KeepAlive(this); System.IntPtr retvalue = m_imp; void* value = retvalue.ToPointer(); System.GC.KeepAlive(this); return (AsdkHlrCollector*)value; }
+        internal unsafe AsdkHlrCollector* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrCollector* value = (AsdkHlrCollector*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrCollector(Autodesk.AutoCAD.DatabaseServices.DBObjectCollection entities, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] System.Boolean deleteInDestructor)
         {
             // The 88 bytes match the Size of the AsdkHlrCollector struct; the delete in the
@@ -45,12 +45,12 @@ namespace Autodesk.AutoCAD.HLR
                 {
                     // Construction failed, so no native destructor runs; only the raw allocation
                     // of 88 bytes is returned.
-                    Module1.delete((void*)memory, 88ul);
+                    Module1.delete(memory, 88ul);
                 }
             }
             // A null pointer is stored when allocation returned null, so m_imp can be zero after a
             // constructor that did not throw.
-            m_imp = (System.IntPtr)(void*)retvalue;
+            m_imp = (System.IntPtr)retvalue;
             // Keeps the wrapper reachable until the native pointer has been stored.
             System.GC.KeepAlive(this);
         }
@@ -75,10 +75,10 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete((void*)memory, 88ul);
+                    Module1.delete(memory, 88ul);
                 }
             }
-            m_imp = (System.IntPtr)(void*)retvalue;
+            m_imp = (System.IntPtr)retvalue;
             System.GC.KeepAlive(this);
         }
         private unsafe void DestroyImp()
@@ -131,7 +131,7 @@ namespace Autodesk.AutoCAD.HLR
     {
         private System.IntPtr m_imp;
         public System.IntPtr UnmanagedObject { get { System.GC.KeepAlive(this); return m_imp; } }
-        internal unsafe AsdkHlrEngine* GetImpObj() { System.GC.KeepAlive(this); System.IntPtr retvalue = m_imp; void* value = retvalue.ToPointer(); System.GC.KeepAlive(this); return (AsdkHlrEngine*)value; }
+        internal unsafe AsdkHlrEngine* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrEngine* value = (AsdkHlrEngine*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrEngine(Autodesk.AutoCAD.DatabaseServices.Viewport pViewport, System.Int32 ctrl)
         {
             // The 56 bytes match the Size of the AsdkHlrEngine struct and must equal the size
@@ -157,10 +157,10 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete((void*)memory, 56ul);
+                    Module1.delete(memory, 56ul);
                 }
             }
-            m_imp = (System.IntPtr)(void*)retvalue;
+            m_imp = (System.IntPtr)retvalue;
             System.GC.KeepAlive(this);
         }
         public unsafe AcMgHlrEngine(System.Int32 ctrl)
@@ -184,10 +184,10 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete((void*)memory, 56ul);
+                    Module1.delete(memory, 56ul);
                 }
             }
-            m_imp = (System.IntPtr)(void*)retvalue;
+            m_imp = (System.IntPtr)retvalue;
             System.GC.KeepAlive(this);
         }
         public static unsafe void cleanHlrCache(Autodesk.AutoCAD.DatabaseServices.Entity pEnt, Autodesk.AutoCAD.DatabaseServices.Viewport pVp)
@@ -299,8 +299,7 @@ namespace CrtImplementationDetails
             string innerText = (InnerException != null ? InnerException.ToString() : string.Empty);
             // The four arguments fill {0} to {3}: type name, message, primary exception, nested
             // exception.
-            var retvalue = string.Format(formatString, new object[4] { GetType(), Message ?? string.Empty, innerText ?? string.Empty, nestedText ?? string.Empty });
-            return retvalue;
+            return string.Format(formatString, GetType(), Message ?? string.Empty, innerText ?? string.Empty, nestedText ?? string.Empty);
         }
         [System.Security.SecurityCritical]
         public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
