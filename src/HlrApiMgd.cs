@@ -13,9 +13,9 @@ namespace Autodesk.AutoCAD.HLR
         internal unsafe AsdkHlrCollector* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrCollector* value = (AsdkHlrCollector*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrCollector(Autodesk.AutoCAD.DatabaseServices.DBObjectCollection entities, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] System.Boolean deleteInDestructor)
         {
-            // The 88 bytes match the Size of the AsdkHlrCollector struct; the delete in the
-            // finally block must pass the same size.
-            AsdkHlrCollector* memory = (AsdkHlrCollector*)Module1.@new(88ul);
+            // The size allocated is the Size of the AsdkHlrCollector struct; the delete in the
+            // finally block passes the same size.
+            AsdkHlrCollector* memory = (AsdkHlrCollector*)Module1.@new((ulong)sizeof(AsdkHlrCollector));
             bool nativeObjectCreated = false;
             AsdkHlrCollector* retvalue;
             try
@@ -44,8 +44,8 @@ namespace Autodesk.AutoCAD.HLR
                 if (!nativeObjectCreated)
                 {
                     // Construction failed, so no native destructor runs; only the raw allocation
-                    // of 88 bytes is returned.
-                    Module1.delete(memory, 88ul);
+                    // is returned.
+                    Module1.delete(memory, (ulong)sizeof(AsdkHlrCollector));
                 }
             }
             // A null pointer is stored when allocation returned null, so m_imp can be zero after a
@@ -56,7 +56,7 @@ namespace Autodesk.AutoCAD.HLR
         }
         public unsafe AcMgHlrCollector()
         {
-            AsdkHlrCollector* memory = (AsdkHlrCollector*)Module1.@new(88ul);
+            AsdkHlrCollector* memory = (AsdkHlrCollector*)Module1.@new((ulong)sizeof(AsdkHlrCollector));
             bool nativeObjectCreated = false;
             AsdkHlrCollector* retvalue;
             try
@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete(memory, 88ul);
+                    Module1.delete(memory, (ulong)sizeof(AsdkHlrCollector));
                 }
             }
             m_imp = (System.IntPtr)retvalue;
@@ -134,9 +134,9 @@ namespace Autodesk.AutoCAD.HLR
         internal unsafe AsdkHlrEngine* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrEngine* value = (AsdkHlrEngine*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrEngine(Autodesk.AutoCAD.DatabaseServices.Viewport pViewport, System.Int32 ctrl)
         {
-            // The 56 bytes match the Size of the AsdkHlrEngine struct and must equal the size
-            // passed to delete below.
-            AsdkHlrEngine* memory = (AsdkHlrEngine*)Module1.@new(56ul);
+            // The size allocated is the Size of the AsdkHlrEngine struct, as is the size passed
+            // to delete below.
+            AsdkHlrEngine* memory = (AsdkHlrEngine*)Module1.@new((ulong)sizeof(AsdkHlrEngine));
             bool nativeObjectCreated = false;
             AsdkHlrEngine* retvalue;
             try
@@ -157,7 +157,7 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete(memory, 56ul);
+                    Module1.delete(memory, (ulong)sizeof(AsdkHlrEngine));
                 }
             }
             m_imp = (System.IntPtr)retvalue;
@@ -165,7 +165,7 @@ namespace Autodesk.AutoCAD.HLR
         }
         public unsafe AcMgHlrEngine(System.Int32 ctrl)
         {
-            AsdkHlrEngine* memory = (AsdkHlrEngine*)Module1.@new(56ul);
+            AsdkHlrEngine* memory = (AsdkHlrEngine*)Module1.@new((ulong)sizeof(AsdkHlrEngine));
             bool nativeObjectCreated = false;
             AsdkHlrEngine* retvalue;
             try
@@ -184,7 +184,7 @@ namespace Autodesk.AutoCAD.HLR
             {
                 if (!nativeObjectCreated)
                 {
-                    Module1.delete(memory, 56ul);
+                    Module1.delete(memory, (ulong)sizeof(AsdkHlrEngine));
                 }
             }
             m_imp = (System.IntPtr)retvalue;
@@ -419,7 +419,7 @@ internal struct AcDbEntity
 }
 
 /// <summary>
-/// Size must equal the 56 bytes allocated for the engine in AcMgHlrEngine.
+/// Size gives the 56 bytes that AcMgHlrEngine allocates for the engine.
 /// </summary>
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 56)]
 [System.Runtime.CompilerServices.NativeCppClass]
@@ -429,7 +429,7 @@ internal struct AsdkHlrEngine
 }
 
 /// <summary>
-/// Size must equal the 88 bytes allocated for the collector in AcMgHlrCollector.
+/// Size gives the 88 bytes that AcMgHlrCollector allocates for the collector.
 /// </summary>
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 88)]
 [System.Runtime.CompilerServices.NativeCppClass]

@@ -30,7 +30,7 @@ internal static unsafe class Module1
     internal static void DestroyHlrCollector(AsdkHlrCollector* collector)
     {
         HostStandIn.NativeHlrEngine.DestroyCollector((System.IntPtr)collector);
-        delete(collector, 88ul);
+        delete(collector, (ulong)sizeof(AsdkHlrCollector));
     }
     internal static void HlrCollectorAddEntity(AsdkHlrCollector* collector, AcDbEntity* entity)
     {
@@ -56,7 +56,7 @@ internal static unsafe class Module1
     internal static void DestroyHlrEngine(AsdkHlrEngine* engine)
     {
         HostStandIn.NativeHlrEngine.DestroyEngine((System.IntPtr)engine);
-        delete(engine, 56ul);
+        delete(engine, (ulong)sizeof(AsdkHlrEngine));
     }
     internal static void HlrEngineCleanHlrCache(AcDbEntity* entity, AcDbViewport* viewport)
     {
