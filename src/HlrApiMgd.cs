@@ -112,7 +112,7 @@ namespace Autodesk.AutoCAD.HLR
         }
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            // Native cleanup runs only for an explicit Dispose; no finalizer is shown, so an
+            // Native cleanup runs only for an explicit Dispose; the class has no finalizer, so an
             // undisposed wrapper gets no native cleanup from this class.
             if (disposing)
             {
