@@ -13,8 +13,8 @@ namespace Autodesk.AutoCAD.HLR
         internal unsafe AsdkHlrCollector* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrCollector* value = (AsdkHlrCollector*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrCollector(Autodesk.AutoCAD.DatabaseServices.DBObjectCollection entities, [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)] System.Boolean deleteInDestructor)
         {
-            // The size allocated is the Size of the AsdkHlrCollector struct; the delete in the
-            // finally block passes the same size.
+            // The 88 bytes match the Size of the AsdkHlrCollector struct; the delete in the
+            // finally block must pass the same size.
             AsdkHlrCollector* memory = (AsdkHlrCollector*)Module1.@new((ulong)sizeof(AsdkHlrCollector));
             bool nativeObjectCreated = false;
             AsdkHlrCollector* retvalue;
@@ -44,7 +44,7 @@ namespace Autodesk.AutoCAD.HLR
                 if (!nativeObjectCreated)
                 {
                     // Construction failed, so no native destructor runs; only the raw allocation
-                    // is returned.
+                    // of 88 bytes is returned.
                     Module1.delete(memory, (ulong)sizeof(AsdkHlrCollector));
                 }
             }
@@ -134,8 +134,8 @@ namespace Autodesk.AutoCAD.HLR
         internal unsafe AsdkHlrEngine* GetImpObj() { System.GC.KeepAlive(this); AsdkHlrEngine* value = (AsdkHlrEngine*)m_imp.ToPointer(); System.GC.KeepAlive(this); return value; }
         public unsafe AcMgHlrEngine(Autodesk.AutoCAD.DatabaseServices.Viewport pViewport, System.Int32 ctrl)
         {
-            // The size allocated is the Size of the AsdkHlrEngine struct, as is the size passed
-            // to delete below.
+            // The 56 bytes match the Size of the AsdkHlrEngine struct and must equal the size
+            // passed to delete below.
             AsdkHlrEngine* memory = (AsdkHlrEngine*)Module1.@new((ulong)sizeof(AsdkHlrEngine));
             bool nativeObjectCreated = false;
             AsdkHlrEngine* retvalue;
@@ -419,7 +419,7 @@ internal struct AcDbEntity
 }
 
 /// <summary>
-/// Size gives the 56 bytes that AcMgHlrEngine allocates for the engine.
+/// Size must equal the 56 bytes allocated for the engine in AcMgHlrEngine.
 /// </summary>
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 56)]
 [System.Runtime.CompilerServices.NativeCppClass]
@@ -429,7 +429,7 @@ internal struct AsdkHlrEngine
 }
 
 /// <summary>
-/// Size gives the 88 bytes that AcMgHlrCollector allocates for the collector.
+/// Size must equal the 88 bytes allocated for the collector in AcMgHlrCollector.
 /// </summary>
 [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 88)]
 [System.Runtime.CompilerServices.NativeCppClass]
